@@ -118,11 +118,10 @@ namespace MTPRefresh
                         errorLogWriter.WriteLine("Process device {0}",i+1);
                         errorLogWriter.Flush();
                         ArgonDevice dev = (ArgonDevice)devices[i];
-                        // The first Apple device ends the whole device loop, so any devices listed
-                        // after it are also left out.
+                        // Apple devices are skipped; the devices listed after them are still written.
                         if ((dev.getManufacturer() == "Apple Inc.") || (dev.getFriendlyName().ToLower().Contains("iphone")))
                         {
-                            break;
+                            continue;
                         }
                         // Each storage area becomes its own element, so a device with two storages
                         // appears twice with the same id.
@@ -141,9 +140,9 @@ namespace MTPRefresh
                             xmlOutput.WriteStartAttribute("storage");
                             xmlOutput.WriteString(dev.getStorageName(j));
                             xmlOutput.WriteEndAttribute();
-                            // The storage index is shown only when there is more than one. Free
-                            // space is divided by 1024 once, so 2097152 becomes "2048 Mb free"
-                            // only if the device reports it in kilobytes.
+                            // The storage index is shown only when there is more than one. The
+                            // device gives free space in kilobytes, so one division by 1024 turns
+                            // 2097152 into "2048 Mb free".
                             if (dev.getStorageCount() > 1)
                                 friendlyName = String.Format("{0} Storage {1} ({2} Mb free)", dev.getFriendlyName(), j, dev.getDeviceFreeSpace() / 1024);
                             else
