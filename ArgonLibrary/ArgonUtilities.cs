@@ -104,8 +104,7 @@ namespace ArgonLibrary
             str1 = str1.Replace("_", "/");
             try
             {
-                DateTime dt = DateTime.Parse(str1);
-                return dt;
+                return DateTime.Parse(str1);
             }
             catch (Exception)
             {

@@ -117,7 +117,7 @@ namespace MTPRefresh
                     {
                         errorLogWriter.WriteLine("Process device {0}",i+1);
                         errorLogWriter.Flush();
-                        ArgonDevice dev = (ArgonDevice)devices[i];
+                        ArgonDevice dev = devices[i];
                         // Apple devices are skipped; the devices listed after them are still written.
                         if ((dev.getManufacturer() == "Apple Inc.") || (dev.getFriendlyName().ToLower().Contains("iphone")))
                         {

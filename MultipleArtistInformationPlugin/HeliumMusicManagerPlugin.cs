@@ -37,8 +37,7 @@ namespace MultipleArtistInformationPlugin
 		private ArtistInformation GetResultFromMusicBrainz(string puid)
 		{
 			MusicBrainzClient mbc = new MusicBrainzClient();
-			ArtistInformation ai = mbc.GetArtistInformationByPUID(puid);
-			return ai;
+			return mbc.GetArtistInformationByPUID(puid);
 		}
 		#endregion
 
@@ -72,7 +71,7 @@ namespace MultipleArtistInformationPlugin
 			}
 
 			LastFMClient fmc = new LastFMClient();
-			ArtistInformation lai = new ArtistInformation();
+			ArtistInformation lai;
 			// A MusicBrainz ID, given directly or resolved from a PUID, takes precedence over the
 			// name lookup; an empty ID means neither source produced one.
 			if (musicbrainzId != String.Empty)
