@@ -99,12 +99,12 @@ namespace ArgonLibrary
         /// </summary>
         public static DateTime parseArgonDateStr(string str)
         {
-            string str1 = str.Replace(".zhs", "");
-            str1 = str1.Replace("X", ":");
-            str1 = str1.Replace("_", "/");
+            string dateStr = str.Replace(".zhs", "");
+            dateStr = dateStr.Replace("X", ":");
+            dateStr = dateStr.Replace("_", "/");
             try
             {
-                return DateTime.Parse(str1);
+                return DateTime.Parse(dateStr);
             }
             catch (Exception)
             {

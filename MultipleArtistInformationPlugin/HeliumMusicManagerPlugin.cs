@@ -32,7 +32,7 @@ namespace MultipleArtistInformationPlugin
 			return BradevexPluginType.ArtistInformationPlugin;
 		}
 
-		#region ResembleAPIs
+		#region MusicBrainz
 
 		private ArtistInformation GetResultFromMusicBrainz(string puid)
 		{
@@ -92,16 +92,16 @@ namespace MultipleArtistInformationPlugin
 			// The fully merged record is serialized first and carried inside a single search
 			// item's Details, so GetArtistResult can return it unchanged.
 			string xml = result.toXML();
-			BradevexPluginResult result2 = new BradevexPluginResult();
+			BradevexPluginResult searchResult = new BradevexPluginResult();
 			SearchResultItem ri = new SearchResultItem();
 			ri.Title = MBClass.Artist;
 			// The artist text is used as both title and ID, so the item ID is not unique.
 			ri.ID = MBClass.Artist;
 			ri.Details = xml;
 
-			result2.SearchResults.ResultList.Add(ri);
+			searchResult.SearchResults.ResultList.Add(ri);
 
-			return result2.toXML();
+			return searchResult.toXML();
 
 		}
 
